@@ -21,7 +21,7 @@ namespace LSystemSpace
                 }
                 catch (Exception f)
                 {
-                    string logDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine\\");
+                    string logDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine");
                     if (!Directory.Exists(logDir)) Directory.CreateDirectory(logDir);
                     StreamWriter errorLog = new StreamWriter(Path.Combine(logDir, "ErrorLog.txt"));
                     errorLog.WriteLine("Star-Twine version 1.0\n");

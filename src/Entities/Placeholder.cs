@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using System.Windows.Forms;
 using Microsoft.Xna.Framework.Input;
 

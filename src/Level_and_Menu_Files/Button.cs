@@ -88,7 +88,7 @@ namespace LSystemSpace
                     break;
 
                 case UIID.ID.MultiplayerSearchButton:
-                    if (Settings.Instance.MULTIPLAYER_PROTOCOL == Settings.MultiplayerProtocol.Intranet)
+                    if (Settings.Instance.MULTIPLAYER_PROTOCOL == Settings.MultiplayerProtocol.LAN)
                     {
                         pos.X = -180f;
                     }
@@ -99,7 +99,7 @@ namespace LSystemSpace
                     break;
 
                 case UIID.ID.MultiplayerBackButton:
-                    if (Settings.Instance.MULTIPLAYER_PROTOCOL == Settings.MultiplayerProtocol.Intranet)
+                    if (Settings.Instance.MULTIPLAYER_PROTOCOL == Settings.MultiplayerProtocol.LAN)
                     {
                         pos.X = 180f;
                     }
@@ -344,7 +344,7 @@ namespace LSystemSpace
                         ScreenManager.Instance.SetScreen(ScreenManager.Instance.MultiplayerMenu);
                         ScreenManager.Instance.SetScreen(ScreenManager.Instance.MultiplayerStatusScreen);
 
-                        if (NetworkManager.Instance.isHost && Settings.Instance.MULTIPLAYER_PROTOCOL != Settings.MultiplayerProtocol.Intranet)
+                        if (NetworkManager.Instance.isHost && Settings.Instance.MULTIPLAYER_PROTOCOL != Settings.MultiplayerProtocol.LAN)
                         {
                             NetworkManager.Instance.HostGame();
                         }
@@ -398,7 +398,7 @@ namespace LSystemSpace
                     {
                         NetworkManager.Instance.isHost = true;
 
-                        if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.Custom)
+                        if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.CUSTOM)
                         {
                             ScreenManager.Instance.SetScreen(ScreenManager.Instance.MultiplayerStatusScreen);
                             NetworkManager.Instance.HostGame();
@@ -422,7 +422,7 @@ namespace LSystemSpace
                     {
                         NetworkManager.Instance.isHost = false;
 
-                        if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.Custom)
+                        if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.CUSTOM)
                         {
                             ScreenManager.Instance.SetScreen(ScreenManager.Instance.MultiplayerStatusScreen);
                             NetworkManager.Instance.SearchForGame();
@@ -441,7 +441,7 @@ namespace LSystemSpace
                     break;
 
                 case UIID.ID.HostNewGameButton:
-                    if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.Custom)
+                    if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.CUSTOM)
                     {
                         ScreenManager.Instance.SetScreen(ScreenManager.Instance.MultiplayerStatusScreen);
                         NetworkManager.Instance.HostGame();
@@ -455,7 +455,7 @@ namespace LSystemSpace
                     break;
 
                 case UIID.ID.FindNewGameButton:
-                    if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.Custom)
+                    if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.CUSTOM)
                     {
                         ScreenManager.Instance.SetScreen(ScreenManager.Instance.MultiplayerStatusScreen);
                         NetworkManager.Instance.SearchForGame();

@@ -46,7 +46,7 @@ namespace LSystemSpace
             try
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(Settings));
-                TextReader textReader = new StreamReader(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine\\Settings.xml"));
+                TextReader textReader = new StreamReader(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Path.Combine("Star-Twine", "Settings.xml")));
                 instance = (Settings)xmlSerializer.Deserialize(textReader);
                 textReader.Close();
                 instance.foundSettings = true;
@@ -62,7 +62,7 @@ namespace LSystemSpace
         {
             try
             {
-                string logDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine\\");
+                string logDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine");
                 if (!Directory.Exists(logDir)) Directory.CreateDirectory(logDir);
 
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(Settings));

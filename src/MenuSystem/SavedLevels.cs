@@ -40,7 +40,7 @@ namespace LSystemSpace
         {
             try
             {
-                string directoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine\\");
+                string directoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine");
                 if (!Directory.Exists(directoryPath)) {
                     Directory.CreateDirectory(directoryPath);
                 }

@@ -1,9 +1,30 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+
 namespace LSystemSpace
 {
     public class PopupNotification : UIObject
     {
         public static PopupNotification instance = null;
         public bool returnToMainMenu;
+
+        public PopupNotification()
+            : base(Vector2.Zero, Vector2.Zero, HAlign.Center, VAlign.Center, false, ContentType.Image, "boxsmall", new List<UIObject>
+            {
+                new Label(Vector2.Zero, HAlign.Center, VAlign.Center, "", Label.Style.body),
+                new UIObject(new Vector2(0, -40), new Vector2(300, 40), HAlign.Left, VAlign.Top, false, ContentType.Image, "titlebox", new List<UIObject>
+                {
+                    new Label(new Vector2(10, 0), HAlign.Left, VAlign.Center, "")
+                }),
+                new Button(Vector2.Zero, new Vector2(250, 65), HAlign.Center, VAlign.Center, UIID.ID.NotificationOkButton, "button", "buttonmouseover", "buttonpressed", new List<UIObject>
+                {
+                    new Label(Vector2.Zero, HAlign.Center, VAlign.Center, "OK")
+                })
+            })
+        {
+            instance = this;
+            hidden = true;
+        }
 
         public void ShowNotification(string notificationTitle, string notification, bool returnToMainMenu)
         {

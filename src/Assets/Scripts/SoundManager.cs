@@ -139,7 +139,7 @@ namespace LSystemSpace
             foreach (SoundCollection sc in soundCollections)
                 sc.Play();
 
-            if (LSystemGame.instance.uiMode == LSystemGame.UIMode.Game || LSystemGame.instance.uiMode == LSystemGame.UIMode.BuildMenu)
+            if (LSystemGame.instance.uiMode == LSystemGame.UIMode.InGame || LSystemGame.instance.uiMode == LSystemGame.UIMode.BuildMenu)
             {
                 float dist = 0.0f;
 

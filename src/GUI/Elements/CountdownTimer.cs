@@ -13,7 +13,7 @@ namespace LSystemSpace
 
         public override void Update(float deltaT)
         {
-            if (!LSystemGame.instance.multiplayerMode || !LSystemGame.instance.simulateLag)
+            if (!LSystemGame.instance.multiplayerMode || !NetworkManager.Instance.lagging)
                 SetText("Game starts in " + (10 - (int)LSystemGame.instance.totalLevelTime) + " seconds");
             else
                 SetText("Waiting for player...");
@@ -76,11 +76,11 @@ namespace LSystemSpace
             }));
 
             InnerElements.Add(new UIObject(new Vector2(300, 0), new Vector2(0, 950), HAlign.Fill, VAlign.Center, false, ContentType.Structural, "", new List<UIObject>{
-                new Button(new Vector2(-450, -30), new Vector2(250,65), HAlign.Center, VAlign.Center, UIID.ID.PlayButton, "button","buttonmouseover","buttonpressed", 
+                new Button(new Vector2(-450, -30), new Vector2(250,65), HAlign.Center, VAlign.Center, UIID.ID.CustomPlayButton, "button","buttonmouseover","buttonpressed", 
                     new List<UIObject>{new Label(Vector2.Zero, HAlign.Center, VAlign.Center, "Play")}),
-                new Button(new Vector2(-67, -30), new Vector2(250,65), HAlign.Center, VAlign.Center, UIID.ID.Save, "button","buttonmouseover","buttonpressed", 
+                new Button(new Vector2(-67, -30), new Vector2(250,65), HAlign.Center, VAlign.Center, UIID.ID.CustomSaveButton, "button","buttonmouseover","buttonpressed", 
                     new List<UIObject>{new Label(Vector2.Zero, HAlign.Center, VAlign.Center, "Save")}),
-                new Button(new Vector2(316, -30), new Vector2(250,65), HAlign.Center, VAlign.Center, UIID.ID.Back, "button","buttonmouseover","buttonpressed", 
+                new Button(new Vector2(316, -30), new Vector2(250,65), HAlign.Center, VAlign.Center, UIID.ID.CustomBackButton, "button","buttonmouseover","buttonpressed", 
                     new List<UIObject>{new Label(Vector2.Zero, HAlign.Center, VAlign.Center, "Back")})
             }));
         }

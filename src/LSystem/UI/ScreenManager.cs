@@ -133,7 +133,7 @@ namespace LSystemSpace
         private void SetUpNagScreen()
         {
             NagScreen = new Screen(new List<UIObject> {
-                new UIObject(Vector2.Zero,Vector2.Zero,UIObject.HAlign.Stretch,UIObject.VAlign.Stretch,false,UIObject.ContentType.Image,"squaredarkener",new List<UIObject> {
+                new UIObject(Vector2.Zero,Vector2.Zero,UIObject.HAlign.Fill,UIObject.VAlign.Fill,false,UIObject.ContentType.Image,"squaredarkener",new List<UIObject> {
                     new Label(new Vector2(0,-380),UIObject.HAlign.Center,UIObject.VAlign.Center, "If you enjoyed playing Star-Twine,", Label.Style.big),
                     new Label(new Vector2(0,-320),UIObject.HAlign.Center,UIObject.VAlign.Center, "please consider purchasing the full version.", Label.Style.big),
                     new Label(new Vector2(0,-220),UIObject.HAlign.Center,UIObject.VAlign.Center, "The full version includes:", Label.Style.header),
@@ -143,10 +143,10 @@ namespace LSystemSpace
                     new Label(new Vector2(0,120),UIObject.HAlign.Center,UIObject.VAlign.Center, "- A level browser to find and save your favourite levels -", Label.Style.header),
                     new Label(new Vector2(0,200),UIObject.HAlign.Center,UIObject.VAlign.Center, "- Online 1 vs 1 multiplayer and LAN play -", Label.Style.header),
 
-                    new Button(new Vector2(-200,380),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.BuyNowButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(-200,380),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.DemoBuyButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center, UIObject.VAlign.Center, "Buy Now",Label.Style.header)
                     }),
-                    new Button(new Vector2(200,380),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.NagQuitButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(200,380),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.DemoExitButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center, UIObject.VAlign.Center, "Exit", Label.Style.header)
                     })
                 })
@@ -186,23 +186,23 @@ namespace LSystemSpace
             MainMenu = new Screen(new List<UIObject> {
                 new UIObject(new Vector2(7,-100),new Vector2(1150,250),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"title"),
                 new UIObject(new Vector2(0,75),new Vector2(1550,200),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"darkener",new List<UIObject> {
-                    new Button(new Vector2(-550,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.TutorialButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(-550,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Tutorial,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Tutorial")
                     }),
-                    new Button(new Vector2(-275,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.SkirmishButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(-275,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Skirmish,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Skirmish")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.MultiplayerButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Multiplayer,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Multiplayer")
                     }),
-                    new Button(new Vector2(275,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.OptionsButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(275,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Options,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Options")
                     }),
-                    new Button(new Vector2(550,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.QuitButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(550,0),new Vector2(200,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Exit,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Exit")
                     })
                 }),
-                new Button(new Vector2(0,0),new Vector2(150,40),UIObject.HAlign.Right,UIObject.VAlign.Bottom,UIID.ID.CreditsButton,"thumbnailbox","thumbnailboxmouseover","thumbnailbox",new List<UIObject> {
+                new Button(new Vector2(0,0),new Vector2(150,40),UIObject.HAlign.Right,UIObject.VAlign.Bottom,UIID.ID.Credits,"thumbnailbox","thumbnailboxmouseover","thumbnailbox",new List<UIObject> {
                     new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Credits",Label.Style.HUD)
                 })
             });
@@ -232,21 +232,21 @@ namespace LSystemSpace
                     new Label(new Vector2(-600,193),UIObject.HAlign.Right,UIObject.VAlign.Top,"Refraction:",Label.Style.body),
                     new Switcher(new Vector2(550,189),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.RefractionSwitcher,new List<string> { "On", "Off"}),
                     new Label(new Vector2(-600,261),UIObject.HAlign.Right,UIObject.VAlign.Top,"Bloom/Blur:",Label.Style.body),
-                    new Switcher(new Vector2(550,256),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.BlurSwitcher,new List<string> {"On","Off"}),
+                    new Switcher(new Vector2(550,256),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.PostProcessSwitcher,new List<string> {"On","Off"}),
                     new Label(new Vector2(-600,328),UIObject.HAlign.Right,UIObject.VAlign.Top,"Soft Particles:",Label.Style.body),
-                    new Switcher(new Vector2(550,323),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.SoftParticlesSwitcher,new List<string> {"On","Off"}),
+                    new Switcher(new Vector2(550,323),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.SoftParticleSwitcher,new List<string> {"On","Off"}),
                     new Label(new Vector2(-600,395),UIObject.HAlign.Right,UIObject.VAlign.Top,"VSync:",Label.Style.body),
                     new Switcher(new Vector2(550,390),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.VSyncSwitcher,new List<string> {"On","Off"}),
                     new Label(new Vector2(-600,462),UIObject.HAlign.Right,UIObject.VAlign.Top,"Full-Screen Mode:",Label.Style.body),
                     new Switcher(new Vector2(550,457),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.FullScreenSwitcher,new List<string> {"On","Off"}),
                     new Label(new Vector2(-600,529),UIObject.HAlign.Right,UIObject.VAlign.Top,"Colour-Blind Mode:",Label.Style.body),
-                    new Switcher(new Vector2(550,524),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.ColorModeSwitcher,new List<string> {"On","Off"}),
+                    new Switcher(new Vector2(550,524),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.ColourBlindSwitcher,new List<string> {"On","Off"}),
 
                     new Label(new Vector2(-600,596),UIObject.HAlign.Right,UIObject.VAlign.Top,"Mouse Sensitivity:",Label.Style.body),
                     new Slider(new Vector2(550,591),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.MouseSensitivitySlider),
 
                     new Label(new Vector2(-600,663),UIObject.HAlign.Right,UIObject.VAlign.Top,"Camera Mode:",Label.Style.body),
-                    new Switcher(new Vector2(550,658),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.CameraModeSwitcher,new List<string>{"Oriented","Free"}),
+                    new Switcher(new Vector2(550,658),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.CameraSwitcher,new List<string>{"Oriented","Free"}),
 
                     new Label(new Vector2(-600,730),UIObject.HAlign.Right,UIObject.VAlign.Top,"Sound Volume:",Label.Style.body),
                     new Slider(new Vector2(550,725),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.SoundSlider),
@@ -254,10 +254,10 @@ namespace LSystemSpace
                     new Slider(new Vector2(550,790),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.MusicSlider)
                 }),
                 new UIObject(new Vector2(0,470),new Vector2(1000,200),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"darkener",new List<UIObject> {
-                    new Button(new Vector2(-233,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.AcceptChangesButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(-233,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.OptionsAcceptButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Accept")
                     }),
-                    new Button(new Vector2(233,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.CancelChangesButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(233,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.OptionsCancelButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Cancel")
                     })
                 })
@@ -274,7 +274,7 @@ namespace LSystemSpace
                     new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Star-Twine, including all design, programming, art, and\naudio, was created by Sam Porter.\n\nFonts used are Zekton by Lee Norwood and Crystal by\nDana Whitfield.\n\nStar-Twine uses the lidgren library by Chris Hollis\nwhich is licensed under the MIT License:\nhttp://www.opensource.org/licenses/mit-license.php\n\nSpecial thanks to Alex Porter, Jamie Fenwick,\nRobin Ashdown, Kim Marlowe, and Pat\nMarlowe for testing.",Label.Style.body)
                 }),
                 new UIObject(new Vector2(0,305),new Vector2(300,200),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"darkener",new List<UIObject> {
-                    new Button(new Vector2(0,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.BackToMainMenuButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.BackButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Back")
                     })
                 })
@@ -294,13 +294,13 @@ namespace LSystemSpace
                     new Switcher(new Vector2(375,212.5f),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.DifficultySwitcher,new List<string>(HeuristicAIplayer.DifficultyNames)),
 
                     new Label(new Vector2(-525,283.5f),UIObject.HAlign.Right,UIObject.VAlign.Top,"Level:",Label.Style.body),
-                    new Switcher(new Vector2(375,278.5f),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.LevelSwitcher,new List<string> {"Random","Custom"})
+                    new Switcher(new Vector2(375,278.5f),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.SkirmishLevelSwitcher,new List<string> {"Random","Custom"})
                 }),
                 new UIObject(new Vector2(0,217.5f),new Vector2(1000,200),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"darkener",new List<UIObject> {
-                    new Button(new Vector2(-186,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.PlayButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(-186,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.SkirmishPlayButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Play")
                     }),
-                    new Button(new Vector2(186,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.BackToMainMenuButton,"button","buttonmouseover","buttonpressed",new List<UIObject> { 
+                    new Button(new Vector2(186,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.BackButton,"button","buttonmouseover","buttonpressed",new List<UIObject> { 
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Back")
                     })
                 })
@@ -314,10 +314,10 @@ namespace LSystemSpace
                     new UIObject(new Vector2(0,-170),new Vector2(300,40),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"titleboxcentered", new List<UIObject> {
                         new Label(new Vector2(0,0), UIObject.HAlign.Center, UIObject.VAlign.Center, "Paused")
                     }),
-                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ResumeButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Resume,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Resume")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.OptionsButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Options,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Options")
                     }),
                     new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.SurrenderButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
@@ -334,13 +334,13 @@ namespace LSystemSpace
                     new UIObject(new Vector2(0,-170),new Vector2(300,40),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"titleboxcentered", new List<UIObject> {
                         new Label(new Vector2(0,0), UIObject.HAlign.Center, UIObject.VAlign.Center, "Paused")
                     }),
-                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ResumeButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Resume,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Resume")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.OptionsButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Options,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Options")
                     }),
-                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitToMain,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0, 0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Exit")
                     })
                 })
@@ -352,10 +352,10 @@ namespace LSystemSpace
             MultiplayerPauseMenu = new Screen(new List<UIObject> {
                 chatArea,
                 new UIObject(Vector2.Zero,new Vector2(350,300),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"squaredarkener",new List<UIObject> {
-                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ResumeButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Resume,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Back to Game")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.OptionsButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Options,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Options")
                     }),
                     new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.SurrenderButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
@@ -372,13 +372,13 @@ namespace LSystemSpace
                     new UIObject(new Vector2(0,-170),new Vector2(1920,400),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"brightstreak",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Victory!",Label.Style.big)
                     }),
-                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.RestartLevelButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Restart,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Restart Level")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.NewLevelButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.NewLevel,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"New Level")
                     }),
-                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitToMain,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0, 0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Exit")
                     })
                 })
@@ -392,13 +392,13 @@ namespace LSystemSpace
                     new UIObject(new Vector2(0,-170),new Vector2(1920,400),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"darkstreak",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Defeat",Label.Style.big)
                     }),
-                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.RestartLevelButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.Restart,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Restart Level")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.NewLevelButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.NewLevel,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"New Level")
                     }),
-                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitToMain,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0, 0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Exit")
                     })
                     }),
@@ -418,16 +418,16 @@ namespace LSystemSpace
                     new Label(new Vector2(-525,217.5f),UIObject.HAlign.Right,UIObject.VAlign.Top,"Nickname:",Label.Style.body),
                     new Textbox(new Vector2(375,212.5f),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,0,UIObject.HAlign.Center,false,true,false,16,UIID.ID.NicknameTextbox),
                     new Label(new Vector2(-525,283.5f),UIObject.HAlign.Right,UIObject.VAlign.Top,"Search on:",Label.Style.body),
-                    new Switcher(new Vector2(375,278.5f),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.SearchForGamesSwitcher,new List<string> {"Internet","LAN"}),
+                    new Switcher(new Vector2(375,278.5f),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.ProtocolSwitcher,new List<string> {"Internet","LAN"}),
 
                     new Label(new Vector2(-525,349.5f),UIObject.HAlign.Right,UIObject.VAlign.Top,"Level:",Label.Style.body),
                     new Switcher(new Vector2(375,344.5f),new Vector2(300,50),UIObject.HAlign.Left,UIObject.VAlign.Top,UIID.ID.MultiplayerLevelSwitcher,new List<string> {"Any","Random","Custom"})
                 }),
                 new UIObject(new Vector2(0,241.5f),new Vector2(1000,200),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"darkener",new List<UIObject> {
-                    new Button(new Vector2(-300,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.FindGameButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(-300,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.MultiplayerSearchButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Find Game")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.HostGameButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.MultiplayerHostButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center, "Host Game")
                     }),
                     new Button(new Vector2(300,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.MultiplayerBackButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
@@ -446,7 +446,7 @@ namespace LSystemSpace
 
                 }),
                 new UIObject(new Vector2(0,100),new Vector2(250,80),UIObject.HAlign.Center,UIObject.VAlign.Center,false,UIObject.ContentType.Image,"darkener",new List<UIObject> {
-                    new Button (new Vector2(0,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.CancelNetworkOperationButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button (new Vector2(0,0),new Vector2(250,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.MultiplayerCancelButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label (new Vector2(0,0), UIObject.HAlign.Center, UIObject.VAlign.Center, "Cancel")
                     })
                 })
@@ -469,10 +469,10 @@ namespace LSystemSpace
                     new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.HostNewGameButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Host New Game")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.SaveLevelButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.SaveButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Save Level")
                     }),
-                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitToMain,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0, 0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Exit")
                     })
                 }),
@@ -495,10 +495,10 @@ namespace LSystemSpace
                     new Button(new Vector2(0,-85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.HostNewGameButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Host New Game")
                     }),
-                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.SaveLevelButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0,0),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.SaveButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0,0),UIObject.HAlign.Center,UIObject.VAlign.Center,"Save Level")
                     }),
-                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitButton,"button","buttonmouseover","buttonpressed",new List<UIObject> {
+                    new Button(new Vector2(0, 85),new Vector2(300,65),UIObject.HAlign.Center,UIObject.VAlign.Center,UIID.ID.ExitToMain,"button","buttonmouseover","buttonpressed",new List<UIObject> {
                         new Label(new Vector2(0, 0),UIObject.HAlign.Center, UIObject.VAlign.Center,"Exit")
                     })
                 }),

@@ -34,7 +34,7 @@ namespace LSystemSpace
 
         public ObjectiveID id;
 
-        public Objective(string infoTitle, string info, string prompt, float delay, bool instantFinish, bool victory, ObjectiveID id, bool[] lockedItems)
+        public Objective(string infoTitle, string info, string prompt, float delay, bool instantFinish, bool victory, ObjectiveID id, bool[] lockedItems = null)
         {
             this.info = info;
             this.infoTitle = infoTitle;

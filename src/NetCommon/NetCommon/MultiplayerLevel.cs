@@ -1,0 +1,4 @@
+namespace NetCommon
+{
+    public enum MultiplayerLevel { ANY, RANDOM, CUSTOM, FIXED }
+}

@@ -322,7 +322,6 @@ namespace LSystemSpace
             {
                 ScreenManager.Instance.TestMouse(mouseState, lastMouseState);
             }
-            ScreenManager.Instance.Update(deltaT);
             NetworkManager.Instance.Update(deltaT);
 
             if (uiMode == UIMode.LevelBrowser)
@@ -333,6 +332,7 @@ namespace LSystemSpace
             {
                 UpdateLevel(mouseState, keyboardState);
             }
+            ScreenManager.Instance.Update(deltaT);
             updateCamera();
 
             if (shouldPauseSound)

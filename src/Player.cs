@@ -47,20 +47,12 @@ namespace LSystemSpace
                     }
                     ((StrongEntity)e).checkIfSafe();
                     e.Update(deltaT);
-                    if (e.emitsSound && e.constantSound != null)
-                    {
-                        e.checkIfShouldEmitSound();
-                    }
                 }
             }
 
             foreach (Entity e in entities[Entity.PROJECTILE])
             {
                 e.Update(deltaT);
-                if (e.emitsSound && e.constantSound != null)
-                {
-                    e.checkIfShouldEmitSound();
-                }
             }
 
             foreach (Entity e in entities[Entity.TURRET].Concat(entities[Entity.MISSILE_TURRET]))

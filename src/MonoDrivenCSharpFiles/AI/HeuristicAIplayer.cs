@@ -18,7 +18,8 @@ namespace LSystemSpace
         static float[] thinkIntervals = { 10f, 6f, 4f, 2.5f, 1.5f };
         static float[] noises = { 0.8f, 0.5f, 0.3f, 0.1f, 0f };
         static int[] turretsPerTarget = { 2, 2, 3, 3, 4 };
-        static int[] maxTurrets = { 3, 6, 10, 16, 30 };
+        static int[] maxTurrets = { 3, 6, 12, 20, 40 };
+        static int[] maxNodes = { 6, 9, 12, 12, 12 };
         static int[] numCandidates = { 6, 10, 15, 25, 40 };
 
         const float SAFETY_MARGIN = 15f, BASE_RADIUS = 150f;
@@ -99,10 +100,12 @@ namespace LSystemSpace
                 {
                     continue;
                 }
+                float exposure = exposed(pos);
+                StrongEntity target = closestTarget(pos);
                 for (int kind = 0; kind < Entity.ENTITY_BUILDABLE_MAX; kind++)
                 {
                     Choice c = new Choice { pos = pos, toBuild = kind, numToBuild = 1 };
-                    score(ref c);
+                    score(ref c, exposure, target);
                     c.score *= 1 + noises[(int)difficulty] * (float)(r.NextDouble() * 2 - 1);
                     if (c.score > best.score)
                     {
@@ -118,15 +121,13 @@ namespace LSystemSpace
             }
         }
 
-        void score(ref Choice c)
+        void score(ref Choice c, float exposure, StrongEntity target)
         {
             int nodes = entities[Entity.ENERGY_NODE].Count;
-            float exposure = exposed(c.pos);
-            StrongEntity target = closestTarget(c.pos);
             switch (c.toBuild)
             {
                 case Entity.ENERGY_NODE:
-                    if (nodes < parent.maxIncome)
+                    if (nodes < Math.Min(parent.maxIncome, maxNodes[(int)difficulty]))
                     {
                         c.score = 16 - nodes - Vector3.Distance(c.pos, basePos) / 50 + Math.Min(nearestOwn(c.pos), 30) / 15 - 4 * exposure;
                     }
@@ -141,17 +142,17 @@ namespace LSystemSpace
                             value -= 3;
                         }
                         c.score = (need > 0 ? 4 + nodes * 0.8f : 2 + nodes * 0.3f) + value - Vector3.Distance(c.pos, target.vertex.Position) / 200;
-                        c.numToBuild = Math.Max(1, need);
+                        c.numToBuild = Math.Max(1, Math.Min(need, (int)(energy / Entity.costs[Entity.TURRET])));
                     }
                     break;
                 case Entity.BLACK_HOLE:
-                    if (enemy.entities[Entity.TURRET].Count >= 2)
+                    for (int i = 0; i < Entity.ENTITY_BUILDABLE_MAX; i++)
                     {
-                        foreach (Entity e in entities[Entity.ENERGY_NODE])
+                        foreach (Entity e in entities[i])
                         {
-                            if (e.numTimesTargeted > 0 && e.numTimesProtected == 0 && Vector3.DistanceSquared(e.vertex.Position, c.pos) < 400)
+                            if (e.numTimesProtected == 0 && Vector3.DistanceSquared(e.vertex.Position, c.pos) < 400)
                             {
-                                c.score += 4;
+                                c.score += 6 * e.numTimesTargeted;
                             }
                         }
                     }
@@ -167,9 +168,9 @@ namespace LSystemSpace
                     }
                     break;
                 case Entity.MISSILE_TURRET:
-                    if (target != null && energy >= Entity.costs[Entity.MISSILE_TURRET] && exposure == 0)
+                    if (target != null && nodes >= parent.maxIncome && energy >= Entity.costs[Entity.MISSILE_TURRET] / 2 && exposure == 0)
                     {
-                        c.score = 3 * countNear(target.vertex.Position, (float)Math.Sqrt(Projectile.aoeDamageRadiusSquared)) + (energy - Entity.costs[Entity.MISSILE_TURRET]) / 100;
+                        c.score = 3 * countNear(target.vertex.Position, (float)Math.Sqrt(Projectile.aoeDamageRadiusSquared)) + energy / 100;
                     }
                     break;
             }

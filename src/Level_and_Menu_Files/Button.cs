@@ -344,7 +344,7 @@ namespace LSystemSpace
                         ScreenManager.Instance.SetScreen(ScreenManager.Instance.MultiplayerMenu);
                         ScreenManager.Instance.SetScreen(ScreenManager.Instance.MultiplayerStatusScreen);
 
-                        if (NetworkManager.Instance.isHost && Settings.Instance.MULTIPLAYER_PROTOCOL != Settings.MultiplayerProtocol.LAN)
+                        if (NetworkManager.Instance.isHost && Settings.Instance.MULTIPLAYER_PROTOCOL == Settings.MultiplayerProtocol.LAN)
                         {
                             NetworkManager.Instance.HostGame();
                         }

@@ -103,6 +103,16 @@ namespace StarTwine.Tests
             Reset();
         }
 
+        protected Player User
+        {
+            get { return Game.players[0]; }
+        }
+
+        protected Player Enemy
+        {
+            get { return Game.players[1]; }
+        }
+
         public virtual void Dispose()
         {
             Reset();

@@ -18,16 +18,6 @@ namespace StarTwine.Tests
             this.output = output;
         }
 
-        Player User
-        {
-            get { return Game.players[0]; }
-        }
-
-        Player Enemy
-        {
-            get { return Game.players[1]; }
-        }
-
         void Countdown()
         {
             while (!Game.countdownDone)

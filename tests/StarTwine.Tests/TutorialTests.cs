@@ -21,16 +21,6 @@ namespace StarTwine.Tests
             this.output = output;
         }
 
-        Player User
-        {
-            get { return Game.players[0]; }
-        }
-
-        Player Enemy
-        {
-            get { return Game.players[1]; }
-        }
-
         // Plays frames until the objective is complete, pressing OK on each popup as it shows.
         void Play(int objective, Action act, float maxSeconds = 600)
         {

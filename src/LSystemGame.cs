@@ -15,7 +15,7 @@ namespace LSystemSpace
 
         public enum EntityID { Node = 0, Turret = 1, BlackHole = 2, Defender = 3, MissileLauncher = 4, Avatar = 5, Projectile = 6, Missile = 7, Explosion = 8 }
 
-        public enum PointEffectTechniques { Structure = 0, Placeholder = 1, Avatar = 2, Projectile = 3, Particle = 9, Shockwave = 10, DefenderShockwave = 11, FlashBang = 12 }
+        public enum PointEffectTechniques { Structure = 0, Placeholder = 1, Avatar = 2, Projectile = 3, Shockwave = 10, FlashBang = 12 }
 
         public static LSystemGame instance;
 

@@ -235,7 +235,7 @@ namespace LSystemSpace
                                 outm.Write(seed);
                                 peer.SendMessage(outm, peer.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 0);
                                 Console.WriteLine("Sending seed");
-                                if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.RANDOM)
+                                if (Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.RANDOM && Settings.Instance.MULTIPLAYER_LEVEL != NetCommon.MultiplayerLevel.ANY)
                                 {
                                     gameState = NetworkGameState.Playing;
                                     isHost = true;

@@ -205,6 +205,20 @@ namespace StarTwine.Tests
         }
 
         [Fact]
+        public void HostWithLevelAnyPlaysTheSeedThatTheJoiningPlayerAnswers()
+        {
+            OpenMultiplayerMenu("LAN", "Any");
+            Click(UIID.ID.MultiplayerHostButton);
+            Peer peer = NewPeer();
+            peer.Answer = 4242;
+            peer.Net.DiscoverLocalPeers(Port);
+
+            Assert.True(Pump(() => State == "Playing", peer));
+            Assert.NotEqual(4242, peer.Seed);
+            Assert.Equal(4242, Game.param.seed);
+        }
+
+        [Fact]
         public void HostingACustomLevelOnLanWaitsForAPlayer()
         {
             OpenMultiplayerMenu("LAN", "Custom");

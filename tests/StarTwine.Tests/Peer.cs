@@ -14,6 +14,8 @@ namespace StarTwine.Tests
         public readonly NetPeer Net;
         public bool Connected, AcksTurns = true;
         public int Seed = -1, GameTurn;
+        // The seed that a joining peer answers with: its own custom level, or else the host's.
+        public int? Answer;
         public readonly List<string> Chat = new List<string>();
         byte? hostLevel;
         int hostSeed;
@@ -116,7 +118,7 @@ namespace StarTwine.Tests
                     {
                         m.ReadByte();
                         Seed = m.ReadInt32();
-                        Send(LevelSeed, Seed);
+                        Send(LevelSeed, Answer ?? Seed);
                     }
                     break;
                 case FinishedTurn:

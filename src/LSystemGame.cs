@@ -301,6 +301,11 @@ namespace LSystemSpace
             int[] indices = world.getIndices();
             if (vertices != null && indices != null && indices.Length > 0)
             {
+                if (levelVertices != null)
+                {
+                    levelVertices.Dispose();
+                    levelIndices.Dispose();
+                }
                 levelVertices = new VertexBuffer(GraphicsDevice, VertexFull.SizeInBytes * vertices.Length, BufferUsage.WriteOnly);
                 levelVertices.SetData(vertices);
                 levelIndices = new IndexBuffer(GraphicsDevice, typeof(int), indices.Length, BufferUsage.WriteOnly);

@@ -564,6 +564,7 @@ namespace LSystemSpace
         {
             Init();
             config = new Lidgren.Network.NetPeerConfiguration("LockstepSample");
+            config.EnableMessageType(Lidgren.Network.NetIncomingMessageType.DiscoveryRequest);
             config.EnableMessageType(Lidgren.Network.NetIncomingMessageType.ConnectionLatencyUpdated);
             config.MaximumConnections = 1;
             config.Port = PORT_NUMBER;
@@ -654,6 +655,7 @@ namespace LSystemSpace
 
                 }
                 gameState = NetworkGameState.Idle;
+                NATStarted = false;
             }
             else
             {

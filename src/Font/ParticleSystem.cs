@@ -82,7 +82,7 @@ namespace LSystemSpace
                     i += TRAILLENGTH * 2;
                 }
 
-                if(vortex)
+                if(vortex && i < numParticles)
                 {
                     lifetimeOffsets[i] = (float)r.NextDouble();
                     particles[i].Position += velocities[i] / initialLifeTime;

@@ -71,7 +71,7 @@ namespace LSystemSpace
                         findNewTarget(true);
                     }
                     // If ready to fire, fire.
-                    if ((((!LSystemGame.instance.multiplayerMode) && (tSinceFire > firingRate)) || (LSystemGame.instance.multiplayerMode && FTSinceFire > fFiringRate)) && (!isMissileTurret || isBuilt))
+                    if ((((!LSystemGame.instance.multiplayerMode) && (tSinceFire > firingRate)) || (LSystemGame.instance.multiplayerMode && FTSinceFire > fFiringRate)) && (!isMissileTurret || isBuilt) && !currentTarget.destroyed)
                     {
                         if (!LSystemGame.instance.multiplayerMode)
                             tSinceFire -= firingRate;

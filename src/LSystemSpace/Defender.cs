@@ -10,7 +10,7 @@ namespace LSystemSpace
         public static float range = 80.0f, rangeSquared = range * range;
         public static FInt fRangeSquared = FInt.Create(6400);
         public static float rateOfFire = 0.5f;
-        public static FInt fRateOfFire = FInt.Create(1);
+        public static FInt fRateOfFire = FInt.Create(0.5);
         public static float damage = 100.0f;
         public static FInt fDamage = FInt.Create(100);
 

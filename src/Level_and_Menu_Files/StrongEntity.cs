@@ -49,6 +49,8 @@ namespace LSystemSpace
             this.buildRadius = buildRadius;
             this.rechargeRate = rechargeRate;
 
+            this.radius = radius;
+            fRadius = FInt.Create(radius);
             radiusSquared = (radius * radius);
             fRadiusSquared = FInt.Create(radius);
 

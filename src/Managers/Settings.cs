@@ -46,9 +46,10 @@ namespace LSystemSpace
             try
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(Settings));
-                TextReader textReader = new StreamReader(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Path.Combine("Star-Twine", "Settings.xml")));
-                instance = (Settings)xmlSerializer.Deserialize(textReader);
-                textReader.Close();
+                using (TextReader textReader = new StreamReader(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Path.Combine("Star-Twine", "Settings.xml"))))
+                {
+                    instance = (Settings)xmlSerializer.Deserialize(textReader);
+                }
                 instance.foundSettings = true;
             }
             catch (Exception)

@@ -24,9 +24,10 @@ namespace LSystemSpace
             try
             {
                 XmlSerializer xs = new XmlSerializer(typeof(SavedLevels));
-                TextReader tr = new StreamReader(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Path.Combine("Star-Twine", "SavedLevels.xml")));
-                instance = (SavedLevels)xs.Deserialize(tr);
-                tr.Close();
+                using (TextReader tr = new StreamReader(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Path.Combine("Star-Twine", "SavedLevels.xml"))))
+                {
+                    instance = (SavedLevels)xs.Deserialize(tr);
+                }
             }
             catch (Exception ex)
             {
@@ -36,7 +37,7 @@ namespace LSystemSpace
             return instance;
         }
 
-        public static void Save()
+        public static bool Save()
         {
             try
             {
@@ -49,8 +50,9 @@ namespace LSystemSpace
                 TextWriter tr = new StreamWriter(Path.Combine(directoryPath, "SavedLevels.xml"));
                 xs.Serialize(tr, instance);
                 tr.Close();
+                return true;
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { return false; }
         }
 
         public void SaveLevel(int seed) {
@@ -59,8 +61,10 @@ namespace LSystemSpace
             }
 
             Saved.Insert(0, seed);
-            Save();
-            PopupNotification.instance.ShowNotification("Success", "The level has been saved.", false);
+            if (Save())
+                PopupNotification.instance.ShowNotification("Success", "The level has been saved.", false);
+            else
+                PopupNotification.instance.ShowNotification("Error", "The level could not be saved.", false);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace Lidgren.Network
         // Lidgren's defaults that the callers rely on; the rest must be enabled.
         internal readonly HashSet<NetIncomingMessageType> Enabled = new HashSet<NetIncomingMessageType>
         {
-            NetIncomingMessageType.StatusChanged, NetIncomingMessageType.Data, NetIncomingMessageType.DiscoveryRequest
+            NetIncomingMessageType.StatusChanged, NetIncomingMessageType.Data
         };
         public int Port;
         public int MaximumConnections = 32;

@@ -174,6 +174,10 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetData<T>(T[] data) where T : struct
         {
         }
+
+        public void Dispose()
+        {
+        }
     }
 
     public class IndexBuffer
@@ -183,6 +187,10 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public void SetData<T>(T[] data) where T : struct
+        {
+        }
+
+        public void Dispose()
         {
         }
     }

@@ -145,6 +145,19 @@ namespace StarTwine.Tests
         }
 
         [Fact]
+        public void DefenderFiresEveryHalfSecondAsInSkirmish()
+        {
+            Peer peer = JoinHostedGame();
+            Assert.True(Pump(() => Game.countdownDone, peer, 30));
+            Entity defender = Game.players[0].entities[Entity.DEFENDER][0];
+            Entity node = Game.players[1].createEntity(Entity.ENERGY_NODE, defender.vertex.Position, true);
+            float placed = Game.totalLevelTime;
+
+            Assert.True(Pump(() => node.destroyed, peer));
+            Assert.InRange(Game.totalLevelTime - placed, 0.9f, 1.1f);
+        }
+
+        [Fact]
         public void ChatFromThePeerShowsUnderItsNickname()
         {
             Peer peer = JoinHostedGame();

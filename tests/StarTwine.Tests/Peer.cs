@@ -24,7 +24,7 @@ namespace StarTwine.Tests
         {
             NetPeerConfiguration config = new NetPeerConfiguration("StarTwine");
             config.Port = port;
-            foreach (NetIncomingMessageType type in new[] { NetIncomingMessageType.DiscoveryResponse, NetIncomingMessageType.NatIntroductionSuccess,
+            foreach (NetIncomingMessageType type in new[] { NetIncomingMessageType.DiscoveryRequest, NetIncomingMessageType.DiscoveryResponse, NetIncomingMessageType.NatIntroductionSuccess,
                 NetIncomingMessageType.RequestForNatIntroduction, NetIncomingMessageType.UnconnectedData })
             {
                 config.EnableMessageType(type);

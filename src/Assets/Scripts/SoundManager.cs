@@ -162,7 +162,7 @@ namespace LSystemSpace
         {
             for (int i = 0; i < sounds3D.Count; ++i)
             {
-                if (sounds3D[i].sound.IsPlaying || sounds3D[i].sound.IsDisposed)
+                if (!sounds3D[i].sound.IsDisposed)
                 {
                     sounds3D[i].sound.Dispose();
                 }

@@ -19,7 +19,7 @@ namespace LSystemSpace
         public bool getsBoost = false;
 
         public Avatar(Vector3 position, Player owner) : base(new VertexPoint(position, Color.White, 2.0f), owner) {
-            whichEntity = 5;
+            whichEntity = AVATAR;
             emitsSound = true;
             constantSound = SoundManager.Instance.avatarSounds;
         }

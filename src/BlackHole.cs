@@ -12,7 +12,7 @@ namespace LSystemSpace
             : base(new VertexPoint(position, color, 6f), 5f, 4f, 30f, 3f, owner, fullHealth)
         {
             this.constantSound = SoundManager.Instance.blackHoleSounds;
-            this.whichEntity = 2;
+            this.whichEntity = BLACK_HOLE;
             this.emitsSound = true;
         }
     }

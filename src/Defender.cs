@@ -29,7 +29,7 @@ namespace LSystemSpace
             potentialTargets = PotentialTargets;
             targets = new List<StrongEntity>();
             updateTargets();
-            whichEntity = 3;
+            whichEntity = DEFENDER;
 
             emitsSound = true;
             constantSound = SoundManager.Instance.energyNodeSounds;

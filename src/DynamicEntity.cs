@@ -25,7 +25,7 @@ namespace LSystemSpace
 		// v = u + at
 		public override void Update(Single deltaT)
 		{
-            if (whichEntity == 5 || !LSystemGame.instance.multiplayerMode)
+            if (whichEntity == AVATAR || !LSystemGame.instance.multiplayerMode)
             {
                 Vector3 newSpeed = speed + acceleration * deltaT;
                 vertex.Position += (speed * deltaT + acceleration * deltaT * deltaT / 2);

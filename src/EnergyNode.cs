@@ -9,7 +9,7 @@ namespace LSystemSpace
             : base(new VertexPoint(position, color, 4f), 1.4f, 1f, 5f, 1f, owner, fullHealth)
         {
             this.constantSound = SoundManager.Instance.energyNodeSounds;
-            this.whichEntity = 0;
+            this.whichEntity = ENERGY_NODE;
             this.emitsSound = true;
         }
 

@@ -9,7 +9,7 @@ namespace LSystemSpace
     {
         int turnCreated;
 
-        public Placeholder(Vector3 pos, int whichEntity, Player owner) : base(new VertexPoint(pos, Color.White, 1.0f), 1.0f, (whichEntity == 2 ? 4 : 1), 1.0f, 1.0f, owner, true) {
+        public Placeholder(Vector3 pos, int whichEntity, Player owner) : base(new VertexPoint(pos, Color.White, 1.0f), 1.0f, (whichEntity == BLACK_HOLE ? 4 : 1), 1.0f, 1.0f, owner, true) {
             this.whichEntity = 8;
 
             turnCreated = NetworkManager.Instance.currentTurn;

@@ -45,7 +45,7 @@ namespace LSystemSpace
                 fDamage *= 100;
                 vertex.size = 6.0f;
             }
-            whichEntity = 6;
+            whichEntity = PROJECTILE;
         }
 
         public override void Update(float deltaT)

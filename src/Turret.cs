@@ -26,7 +26,7 @@ namespace LSystemSpace
         public Turret(Vector3 position, Color color, List<List<Entity>> potentialTargets, List<Entity> projectileList, List<List<Entity>> attractors, Player owner, bool isMissileTurret, bool fullHealth)
             : base(new VertexPoint(position, color, 1.5f), 1.4f, 1, 20, 1, owner, fullHealth)
         {
-            whichEntity = 1;
+            whichEntity = TURRET;
             this.potentialTargets = potentialTargets;
             this.projectileList = projectileList;
             this.attractors = attractors;
@@ -38,7 +38,7 @@ namespace LSystemSpace
                 constantSound = SoundManager.Instance.missileLauncherSounds;
                 firingRate = 4.6153846f; // 60/13
                 fFiringRate = FInt.Create(120) / FInt.Create(130) * 5; // 60/13
-                whichEntity = 4;
+                whichEntity = MISSILE_TURRET;
                 vertex.size = 4;
                 vortex = new Vortex(vertex.Position, 10, 0.9230769f, owner.color);
                 LSystemGame.instance.effects.Add(vortex);

@@ -124,7 +124,7 @@ namespace LSystemSpace
 
                 if (target.destroyed && !isMissile)
                 {
-                    vertex.Color.A = (byte)Math.Max((vertex.Color.A - (deltaT) * 255.0f / BUILD_TEST_OFFSET), 0);
+                    vertex.Color.A = (byte)Math.Max((vertex.Color.A - (deltaT) * 255.0f / 1.5f), 0);
                     if (vertex.Color.A == 0)
                         destroyed = true;
                 }
@@ -144,7 +144,7 @@ namespace LSystemSpace
             else
                 SoundManager.Instance.PlaySound("enemyexplosion", vertex.Position);
 
-            LSystemGame.instance.effects.Add(new Explosion(vertex.Position, 200.0f, BUILD_TEST_OFFSET));
+            LSystemGame.instance.effects.Add(new Explosion(vertex.Position, 200.0f, 1.5f));
 
             foreach(List<Entity> entityTypeList in owner.defenderTargets)
             {

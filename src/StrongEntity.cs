@@ -137,7 +137,7 @@ namespace LSystemSpace
                         SoundManager.Instance.PlaySound("friendlyexplosion", vertex.Position);
                     }
 
-                    LSystemGame.instance.effects.Add(new Explosion(vertex.Position, 100f, BUILD_TEST_OFFSET));
+                    LSystemGame.instance.effects.Add(new Explosion(vertex.Position, 100f, 1.5f));
                 }
             }
             else
@@ -171,7 +171,7 @@ namespace LSystemSpace
                         SoundManager.Instance.PlaySound("friendlyexplosion", vertex.Position);
                     }
 
-                    LSystemGame.instance.effects.Add(new Explosion(vertex.Position, 100f, BUILD_TEST_OFFSET));
+                    LSystemGame.instance.effects.Add(new Explosion(vertex.Position, 100f, 1.5f));
                 }
             }
         }

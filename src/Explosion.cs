@@ -12,7 +12,7 @@ namespace LSystemSpace
         public ParticleSystem mist;
 
         private float lifetime;
-        private float initalLifetime;
+        private float initialLifetime;
         private float lifetimeFraction;
 
         private VertexPoint[] shockwaveVertex;
@@ -24,7 +24,7 @@ namespace LSystemSpace
         {
             this.size = size;
             this.lifetime = lifetime;
-            this.initalLifetime = lifetime;
+            this.initialLifetime = lifetime;
             this.lifetimeFraction = 1;
             this.whichEntity = (int)LSystemGame.EntityID.Explosion;
             
@@ -93,7 +93,7 @@ namespace LSystemSpace
                 destroyed = true;
             }
 
-            lifetimeFraction = System.Math.Max(0f, lifetime / initalLifetime);
+            lifetimeFraction = System.Math.Max(0f, lifetime / initialLifetime);
             for (int i = 0; i < shockwaveVertex.Length; i++)
             {
                 shockwaveVertex[i].size = size * (1 - lifetimeFraction);

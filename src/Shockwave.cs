@@ -8,7 +8,7 @@ namespace LSystemSpace
     public class Shockwave : Entity
     {
         private float lifetime;
-        private float initalLifetime;
+        private float initialLifetime;
         private float lifetimeFraction;
         private VertexPoint[] shockwaveVertex;
         private float size;
@@ -18,7 +18,7 @@ namespace LSystemSpace
         {
             this.size = size;
             this.lifetime = lifetime;
-            this.initalLifetime = lifetime;
+            this.initialLifetime = lifetime;
             lifetimeFraction = 1f;
             this.whichEntity = 8;
 
@@ -59,7 +59,7 @@ namespace LSystemSpace
             if (lifetime <= 0)
                 destroyed = true;
 
-            lifetimeFraction = Math.Max(0, lifetime / initalLifetime);
+            lifetimeFraction = Math.Max(0, lifetime / initialLifetime);
 
             for (int i = 0; i < shockwaveVertex.Length; i++)
             {

@@ -112,7 +112,7 @@ namespace LSystemSpace
             }
             float multiplier;
             if (!vortex)
-                multiplier = (float)Math.Max(0,lifetime / initialLifeTime);
+                multiplier = Math.Max(0,lifetime / initialLifeTime);
             else
                 multiplier = lifetime / initialLifeTime;
             for (int i = 0; i < numParticles; i++)
@@ -124,7 +124,7 @@ namespace LSystemSpace
 
                 if (!expand && !vortex)
                 {
-                    particles[i].size = (float)Math.Max(0, sizes[i] - multiplier * minSize);
+                    particles[i].size = Math.Max(0, sizes[i] - multiplier * minSize);
                     particles[i].Color.A = (byte)(multiplier * multiplier * 255);
                 }
                 else if (!vortex)

@@ -115,7 +115,7 @@ namespace LSystemSpace
             {
                 if (health < maxHealth)
                 {
-                    health = (float)Math.Min(maxHealth, health + rechargeRate * deltaT);
+                    health = Math.Min(maxHealth, health + rechargeRate * deltaT);
                 }
                 else
                 {
@@ -212,9 +212,9 @@ namespace LSystemSpace
 
             foreach (Player player in LSystemGame.instance.players)
             {
-                foreach (Entity p2 in player.entities[BLACK_HOLE])
+                foreach (Entity blackHole in player.entities[BLACK_HOLE])
                 {
-                    if (distanceSquared(p2) < 625f)
+                    if (distanceSquared(blackHole) < 625f)
                     {
                         numTimesProtected++;
                     }

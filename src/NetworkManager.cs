@@ -423,8 +423,8 @@ namespace LSystemSpace
 
                                     int index = (LSystemGame.instance.userPlayerIndex + 1) % 2;
 
-                                    Entity entity1 = LSystemGame.instance.players[index].entities[0][0];
-                                    Entity entity2 = LSystemGame.instance.players[index].entities[3][0];
+                                    Entity entity1 = LSystemGame.instance.players[index].entities[Entity.ENERGY_NODE][0];
+                                    Entity entity2 = LSystemGame.instance.players[index].entities[Entity.DEFENDER][0];
                                     entity1.fPos = fPos1;
                                     entity2.fPos = fPos2;
 
@@ -606,16 +606,16 @@ namespace LSystemSpace
 
         public void SendStartingPositions()
         {
-            Entity my16FD = LSystemGame.instance.players[LSystemGame.instance.userPlayerIndex].entities[0][0];
-            Entity myMonoMonoPole = LSystemGame.instance.players[LSystemGame.instance.userPlayerIndex].entities[3][0];
+            Entity myNode = LSystemGame.instance.players[LSystemGame.instance.userPlayerIndex].entities[Entity.ENERGY_NODE][0];
+            Entity myDefender = LSystemGame.instance.players[LSystemGame.instance.userPlayerIndex].entities[Entity.DEFENDER][0];
             Lidgren.Network.NetOutgoingMessage outm = peer.CreateMessage();
             outm.Write((byte)DataMessageType.StartingPositions);
-            outm.Write(my16FD.fPos.X.RawValue);
-            outm.Write(my16FD.fPos.Y.RawValue);
-            outm.Write(my16FD.fPos.Z.RawValue);
-            outm.Write(myMonoMonoPole.fPos.X.RawValue);
-            outm.Write(myMonoMonoPole.fPos.Y.RawValue);
-            outm.Write(myMonoMonoPole.fPos.Z.RawValue);
+            outm.Write(myNode.fPos.X.RawValue);
+            outm.Write(myNode.fPos.Y.RawValue);
+            outm.Write(myNode.fPos.Z.RawValue);
+            outm.Write(myDefender.fPos.X.RawValue);
+            outm.Write(myDefender.fPos.Y.RawValue);
+            outm.Write(myDefender.fPos.Z.RawValue);
             outm.Write(Settings.Instance.MULTIPLAYER_NICKNAME);
             peer.SendMessage(outm, peer.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 0);
         }

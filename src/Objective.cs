@@ -73,7 +73,7 @@ namespace LSystemSpace
                         break;
                     case ObjectiveID.MoveToEnemy:
                         {
-                            if (Vector3.DistanceSquared(LSystemGame.instance.avatar.vertex.Position, LSystemGame.instance.players[1].entities[0][0].vertex.Position) < 2500)
+                            if (Vector3.DistanceSquared(LSystemGame.instance.avatar.vertex.Position, LSystemGame.instance.players[1].entities[Entity.ENERGY_NODE][0].vertex.Position) < 2500)
                             {
                                 complete = true;
                             }
@@ -89,7 +89,7 @@ namespace LSystemSpace
                         break;
                     case ObjectiveID.BuildAnEnergyNode:
                         {
-                            if (LSystemGame.instance.players[0].entities[0].Count >= 1)
+                            if (LSystemGame.instance.players[0].entities[Entity.ENERGY_NODE].Count >= 1)
                             {
                                 complete = true;
                             }
@@ -98,36 +98,36 @@ namespace LSystemSpace
                     case ObjectiveID.BuildEnergyNodes:
                         {
                            
-                            if (LSystemGame.instance.players[0].entities[0].Count >= 5)
+                            if (LSystemGame.instance.players[0].entities[Entity.ENERGY_NODE].Count >= 5)
                             {
                                 complete = true;
                                 OnScreenPrompt.instance.hidden = true;
                             }
-                            else if (LSystemGame.instance.players[0].entities[0].Count >= 4)
+                            else if (LSystemGame.instance.players[0].entities[Entity.ENERGY_NODE].Count >= 4)
                             {
                                 OnScreenPrompt.instance.setPrompt("Click the left mouse button to build more Energy Nodes\n                 Build 1 more Energy Node.");
                             }
                             else
                             {
-                                OnScreenPrompt.instance.setPrompt("Click the left mouse button to build more Energy Nodes\n                Build " + (5 - LSystemGame.instance.players[0].entities[0].Count) + " more Energy Nodes.");
+                                OnScreenPrompt.instance.setPrompt("Click the left mouse button to build more Energy Nodes\n                Build " + (5 - LSystemGame.instance.players[0].entities[Entity.ENERGY_NODE].Count) + " more Energy Nodes.");
                             }
                         }
                         break;
                     case ObjectiveID.BuildDefender:
                         {
-                            if (LSystemGame.instance.players[0].entities[3].Count >= 1)
+                            if (LSystemGame.instance.players[0].entities[Entity.DEFENDER].Count >= 1)
                             {
                                 progress += deltaT;
                             }
                             if (progress >= 2)
                             {
-                                if (Vector3.DistanceSquared(new Vector3(237, 188, 178), LSystemGame.instance.players[0].entities[3][0].vertex.Position) <= Defender.rangeSquared)
+                                if (Vector3.DistanceSquared(new Vector3(237, 188, 178), LSystemGame.instance.players[0].entities[Entity.DEFENDER][0].vertex.Position) <= Defender.rangeSquared)
                                 {
-                                    LSystemGame.instance.players[1].buildEntity(1, new Vector3(484, 411, 151));
+                                    LSystemGame.instance.players[1].buildEntity(Entity.TURRET, new Vector3(484, 411, 151));
                                 }
                                 else
                                 {
-                                    LSystemGame.instance.players[1].buildEntity(1, new Vector3(237, 188, 178));
+                                    LSystemGame.instance.players[1].buildEntity(Entity.TURRET, new Vector3(237, 188, 178));
                                 }
                                 complete = true;
                                 progress = -100;

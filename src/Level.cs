@@ -77,13 +77,13 @@ namespace LSystemSpace
             int tutorialSeed = -456548250;
             bool tutorialVictory = false, tutorialSpawns = false, tutorialAI = false;
             List<SpawnPosition> tutorialSpawnPositions = new List<SpawnPosition>();
-            tutorialSpawnPositions.Add(new SpawnPosition(0, 5, new Vector3(117, 130, 83), true));
-            tutorialSpawnPositions.Add(new SpawnPosition(1, 3, new Vector3(1767, 308, 124), true));
-            tutorialSpawnPositions.Add(new SpawnPosition(1, 0, new Vector3(1780, 316, 122), true));
-            tutorialSpawnPositions.Add(new SpawnPosition(1, 0, new Vector3(1780, 316, 122), true));
-            tutorialSpawnPositions.Add(new SpawnPosition(1, 0, new Vector3(1780, 316, 122), true));
-            tutorialSpawnPositions.Add(new SpawnPosition(1, 0, new Vector3(1780, 316, 122), true));
-            tutorialSpawnPositions.Add(new SpawnPosition(1, 0, new Vector3(1780, 316, 122), true));
+            tutorialSpawnPositions.Add(new SpawnPosition(0, Entity.AVATAR, new Vector3(117, 130, 83), true));
+            tutorialSpawnPositions.Add(new SpawnPosition(1, Entity.DEFENDER, new Vector3(1767, 308, 124), true));
+            tutorialSpawnPositions.Add(new SpawnPosition(1, Entity.ENERGY_NODE, new Vector3(1780, 316, 122), true));
+            tutorialSpawnPositions.Add(new SpawnPosition(1, Entity.ENERGY_NODE, new Vector3(1780, 316, 122), true));
+            tutorialSpawnPositions.Add(new SpawnPosition(1, Entity.ENERGY_NODE, new Vector3(1780, 316, 122), true));
+            tutorialSpawnPositions.Add(new SpawnPosition(1, Entity.ENERGY_NODE, new Vector3(1780, 316, 122), true));
+            tutorialSpawnPositions.Add(new SpawnPosition(1, Entity.ENERGY_NODE, new Vector3(1780, 316, 122), true));
 
             List<Objective> tutorialObjectives = new List<Objective>();
             tutorialObjectives.Add(new Objective("Welcome", "This is one of the virtually infinite number of\nlevels that you can explore in Star-Twine.\n\nTake a look around.", "Move the mouse to look around.", 3f, true, false, Objective.ObjectiveID.None, new bool[] { true, true, true, true, true }));

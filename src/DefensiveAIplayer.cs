@@ -15,8 +15,8 @@ namespace LSystemSpace
         protected Queue<int> entitiesToBuild;
         protected Queue<Vector3> positionsToBuild;
 
-        public DefensiveAIplayer(float startingEnergy, LSystemGame parent, String name, String posessiveName, Color color)
-            : base(startingEnergy, parent, name, posessiveName, color)
+        public DefensiveAIplayer(float startingEnergy, LSystemGame parent, String name, String possessiveName, Color color)
+            : base(startingEnergy, parent, name, possessiveName, color)
         {
             this.entitiesToBuild = new Queue<int>();
             this.positionsToBuild = new Queue<Vector3>();
@@ -54,12 +54,12 @@ namespace LSystemSpace
                     }
                 }
 
-                foreach (Entity node in entities[3])
+                foreach (Entity defender in entities[Entity.DEFENDER])
                 {
-                    if (node.numTimesTargeted > 1 && node.numTimesTargeted > node.numTimesProtected * 3)
+                    if (defender.numTimesTargeted > 1 && defender.numTimesTargeted > defender.numTimesProtected * 3)
                     {
                         entitiesToBuild.Enqueue((int)LSystemGame.EntityID.BlackHole);
-                        positionsToBuild.Enqueue(node.vertex.Position);
+                        positionsToBuild.Enqueue(defender.vertex.Position);
                     }
                 }
             }

@@ -380,11 +380,11 @@ namespace LSystemSpace
                     break;
 
                 case UIID.ID.CustomUpButton:
-                    LevelBrowser.Instance.Scroll(-4);
+                    LevelBrowser.Instance.Scroll(-LevelBrowser.NUM_THUMBNAILS);
                     break;
 
                 case UIID.ID.CustomDownButton:
-                    LevelBrowser.Instance.Scroll(4);
+                    LevelBrowser.Instance.Scroll(LevelBrowser.NUM_THUMBNAILS);
                     break;
 
                 case UIID.ID.Multiplayer:

@@ -26,7 +26,7 @@ namespace LSystemSpace
         public override void Update(float deltaT)
         {
             ((Label)InnerElements[2]).SetText(((int)(LSystemGame.instance.players[LSystemGame.instance.userPlayerIndex].energy)).ToString());
-            ((Label)InnerElements[3]).SetText(Math.Min(LSystemGame.instance.maxIncome, LSystemGame.instance.players[LSystemGame.instance.userPlayerIndex].entities[0].Count).ToString());
+            ((Label)InnerElements[3]).SetText(Math.Min(LSystemGame.instance.maxIncome, LSystemGame.instance.players[LSystemGame.instance.userPlayerIndex].entities[Entity.ENERGY_NODE].Count).ToString());
         }
     }
 }

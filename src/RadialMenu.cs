@@ -17,7 +17,7 @@ namespace LSystemSpace
         // the Entity constant of each radial index, clockwise from the top
         public static int[] entityOrder = { Entity.ENERGY_NODE, Entity.TURRET, Entity.MISSILE_TURRET, Entity.DEFENDER, Entity.BLACK_HOLE };
 
-        public bool[] locked = new bool[5];
+        public bool[] locked = new bool[Entity.ENTITY_BUILDABLE_MAX];
         public int selected = -1;
 
         public RadialMenu()

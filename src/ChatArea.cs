@@ -121,7 +121,7 @@ namespace LSystemSpace
                 }
                 else
                 {
-                    logArea.InnerElements[i].opacity = (float)Math.Min(1f, lifetimes[i] / ENTRY_LIFE_TIME * 2);
+                    logArea.InnerElements[i].opacity = Math.Min(1f, lifetimes[i] / ENTRY_LIFE_TIME * 2);
                 }
             }
         }

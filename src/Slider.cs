@@ -51,7 +51,7 @@ namespace LSystemSpace
             }
 
             if (clicked) {
-                value = (float)Math.Min(1.0f, Math.Max(0.0f, (mouseState.X - InnerElements[0].topLeft.X) / InnerElements[0].scaledSize.X));
+                value = Math.Min(1.0f, Math.Max(0.0f, (mouseState.X - InnerElements[0].topLeft.X) / InnerElements[0].scaledSize.X));
                 InnerElements[1].pos.X = (value - 0.5f) * InnerElements[0].size.X;
 
                 param = SLIDE_TEXTURE_MOUSEOVER;

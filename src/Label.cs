@@ -23,7 +23,7 @@ namespace LSystemSpace
             switch (style)
             {
                 case Style.body:
-                    this.color = fontColor2;
+                    this.color = bodyFontColor;
                     this.font = LSystemGame.instance.fontHUD;
                     break;
 

@@ -86,7 +86,7 @@ namespace LSystemSpace
             log = new Log();
             chatArea = new ChatArea();
 
-            UIObject.font1 = LSystemGame.instance.font;
+            UIObject.defaultFont = LSystemGame.instance.font;
 
             // put opening screen here
             SetUpMainMenu();

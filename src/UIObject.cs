@@ -15,8 +15,8 @@ namespace LSystemSpace
         public enum VAlign { Top, Center, Bottom, Fill }
         public enum ContentType { Image, Text, Structural }
 
-        public static SpriteFont font1;
-        public static Color fontColor2 = new Color(170, 195, 230), HUDFontColor = new Color(140, 210, 255), LogFontColor = new Color(255, 225, 140);
+        public static SpriteFont defaultFont;
+        public static Color bodyFontColor = new Color(170, 195, 230), HUDFontColor = new Color(140, 210, 255), LogFontColor = new Color(255, 225, 140);
 
         public List<UIObject> InnerElements;
         public UIObject parent;
@@ -46,7 +46,7 @@ namespace LSystemSpace
             this.contentType = contentType;
             this.param = param;
             this.InnerElements = InnerElements;
-            font = font1 ?? LSystemGame.instance.font;
+            font = defaultFont ?? LSystemGame.instance.font;
             color = contentType == ContentType.Text ? new Color(225, 235, 255) : Color.White;
 
             foreach (UIObject innerElement in InnerElements)

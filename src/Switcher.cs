@@ -8,13 +8,13 @@ namespace LSystemSpace
 {
   public class Switcher : UIObject
   {
-    private const string LEFT_BUTTON_TEX1 = "switcherleft";
-    private const string LEFT_BUTTON_TEX2 = "switcherleftmouseover";
-    private const string LEFT_BUTTON_TEX3 = "switcherleftpressed";
+    private const string LEFT_BUTTON_TEX = "switcherleft";
+    private const string LEFT_BUTTON_MOUSEOVER_TEX = "switcherleftmouseover";
+    private const string LEFT_BUTTON_PRESSED_TEX = "switcherleftpressed";
 
-    private const string RIGHT_BUTTON_TEX1 = "switcherright";
-    private const string RIGHT_BUTTON_TEX2 = "switcherrightmouseover";
-    private const string RIGHT_BUTTON_TEX3 = "switcherrightpressed";
+    private const string RIGHT_BUTTON_TEX = "switcherright";
+    private const string RIGHT_BUTTON_MOUSEOVER_TEX = "switcherrightmouseover";
+    private const string RIGHT_BUTTON_PRESSED_TEX = "switcherrightpressed";
 
     public UIID.ID ID;
     public List<string> options;
@@ -45,9 +45,9 @@ namespace LSystemSpace
         }
       }
       InnerElements.Add(new Button(Vector2.Zero, new Vector2(size.Y, size.Y), HAlign.Left, VAlign.Top,
-        UIID.ID.SwitcherLeft, LEFT_BUTTON_TEX1, LEFT_BUTTON_TEX2, LEFT_BUTTON_TEX3));
+        UIID.ID.SwitcherLeft, LEFT_BUTTON_TEX, LEFT_BUTTON_MOUSEOVER_TEX, LEFT_BUTTON_PRESSED_TEX));
       InnerElements.Add(new Button(Vector2.Zero, new Vector2(size.Y, size.Y), HAlign.Right, VAlign.Top,
-        UIID.ID.SwitcherRight, RIGHT_BUTTON_TEX1, RIGHT_BUTTON_TEX2, RIGHT_BUTTON_TEX3));
+        UIID.ID.SwitcherRight, RIGHT_BUTTON_TEX, RIGHT_BUTTON_MOUSEOVER_TEX, RIGHT_BUTTON_PRESSED_TEX));
       InnerElements.Add(new Label(Vector2.Zero, HAlign.Center, VAlign.Center, "", Label.Style.body));
 
       Init();

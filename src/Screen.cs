@@ -27,13 +27,13 @@ namespace LSystemSpace
             }
         }
 
-        public void Draw(GraphicsDevice ge, SpriteBatch sb)
+        public void Draw(GraphicsDevice graphicsDevice, SpriteBatch sb)
         {
             sb.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-            float scale = ge.PresentationParameters.BackBufferHeight / (float)BASE_HEIGHT;
+            float scale = graphicsDevice.PresentationParameters.BackBufferHeight / (float)BASE_HEIGHT;
             foreach (UIObject element in elements)
             {
-                element.Draw(sb, Vector2.Zero, new Vector2(ge.PresentationParameters.BackBufferWidth, ge.PresentationParameters.BackBufferHeight), scale, 1);
+                element.Draw(sb, Vector2.Zero, new Vector2(graphicsDevice.PresentationParameters.BackBufferWidth, graphicsDevice.PresentationParameters.BackBufferHeight), scale, 1);
             }
             sb.End();
         }

@@ -335,8 +335,7 @@ namespace LSystemSpace
 
         float rand()
         {
-            float r = (float)(this.r.NextDouble());
-            return r;
+            return (float)(this.r.NextDouble());
         }
 
         public VertexFull[] getVertices()

@@ -63,11 +63,11 @@ namespace LSystemSpace
         {
             try
             {
-                string logDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine");
-                if (!Directory.Exists(logDir)) Directory.CreateDirectory(logDir);
+                string settingsDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Star-Twine");
+                if (!Directory.Exists(settingsDir)) Directory.CreateDirectory(settingsDir);
 
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(Settings));
-                TextWriter textWriter = new StreamWriter(Path.Combine(logDir, "Settings.xml"));
+                TextWriter textWriter = new StreamWriter(Path.Combine(settingsDir, "Settings.xml"));
                 xmlSerializer.Serialize(textWriter, instance);
                 textWriter.Close();
             }

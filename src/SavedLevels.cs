@@ -47,9 +47,9 @@ namespace LSystemSpace
                 }
 
                 XmlSerializer xs = new XmlSerializer(typeof(SavedLevels));
-                TextWriter tr = new StreamWriter(Path.Combine(directoryPath, "SavedLevels.xml"));
-                xs.Serialize(tr, instance);
-                tr.Close();
+                TextWriter tw = new StreamWriter(Path.Combine(directoryPath, "SavedLevels.xml"));
+                xs.Serialize(tw, instance);
+                tw.Close();
                 return true;
             }
             catch (Exception ex) { return false; }

@@ -149,7 +149,7 @@ namespace LSystemSpace
                     }
                     if (this.speedLowPass)
                     {
-                        sounds[i].SetVariable("Speed", (float)LSystemGame.instance.avatar.speed.Length());
+                        sounds[i].SetVariable("Speed", LSystemGame.instance.avatar.speed.Length());
                     }
                     if (sounds[i].IsPrepared)
                     {

@@ -101,7 +101,7 @@ namespace StarTwine.Tests
         {
             StartSkirmish();
             Enemy.energy = User.energy = 1000;
-            Enemy.buildEntity(Entity.TURRET, Enemy.entities[0][0].vertex.Position);
+            Enemy.buildEntity(Entity.TURRET, Enemy.entities[Entity.ENERGY_NODE][0].vertex.Position);
             Turret turret = (Turret)Enemy.entities[Entity.TURRET].Single();
             StrongEntity first = turret.currentTarget;
             Assert.Contains(first, User.entities.SelectMany(l => l));

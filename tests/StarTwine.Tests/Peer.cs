@@ -85,7 +85,7 @@ namespace StarTwine.Tests
                         if (hostLevel.HasValue)
                         {
                             NetOutgoingMessage answer = Net.CreateMessage();
-                            Write(answer, hostLevel == 2 ? new object[] { "StarTwineHost", hostLevel.Value, hostSeed } : new object[] { "StarTwineHost", hostLevel.Value });
+                            Write(answer, hostLevel == (byte)NetCommon.MultiplayerLevel.CUSTOM ? new object[] { "StarTwineHost", hostLevel.Value, hostSeed } : new object[] { "StarTwineHost", hostLevel.Value });
                             Net.SendDiscoveryResponse(answer, m.SenderEndpoint);
                         }
                         break;

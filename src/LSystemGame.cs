@@ -68,7 +68,7 @@ namespace LSystemSpace
         const float STARTING_ENERGY = 100f;
         const float COUNTDOWN_TIME = 10f;
         const float BUILD_MENU_DELAY = 0.2f;
-        const float GAME_DISTANCE = 7.5f;
+        public const float GAME_DISTANCE = 7.5f;
         const float MOUSE_SCALE = 0.003f;
 
         Effect levelEffect, skyboxEffect, postEffect;

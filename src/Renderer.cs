@@ -22,14 +22,14 @@ namespace LSystemSpace
 
         public void SetGammaRamp(float exponent)
         {
-            short[] GammaRamp = new short[256];
+            short[] ramp = new short[256];
             for (int i = 0; i < 256; i++)
-                GammaRamp[i] = (short)(Math.Pow(i / 255d, exponent) * 65535d);
+                ramp[i] = (short)(Math.Pow(i / 255d, exponent) * 65535d);
 
             GammaRamp r = new GammaRamp();
-            r.SetBlue(GammaRamp);
-            r.SetGreen(GammaRamp);
-            r.SetRed(GammaRamp);
+            r.SetBlue(ramp);
+            r.SetGreen(ramp);
+            r.SetRed(ramp);
 
             LSystemGame.instance.GraphicsDevice.SetGammaRamp(true, r);
 

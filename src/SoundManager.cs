@@ -151,7 +151,7 @@ namespace LSystemSpace
                 {
                     dist = LSystemGame.instance.zoomFromMapDistance;
                 }
-                music.SetVariable("MapRatio", (dist - 7.5f) / (LSystemGame.instance.maxDistanceFromCenter * 1.75f - 7.5f));
+                music.SetVariable("MapRatio", (dist - LSystemGame.GAME_DISTANCE) / (LSystemGame.instance.maxDistanceFromCenter * 1.75f - LSystemGame.GAME_DISTANCE));
             }
 
             engine.Update();

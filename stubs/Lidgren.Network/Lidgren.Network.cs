@@ -147,7 +147,7 @@ namespace Lidgren.Network
     public class NetPeer
     {
         // Wire format: one kind byte, then the body.
-        enum K : byte { Connect, Accept, Data, Ack, Ping, Pong, Bye, Discover, Found, Unconnected, Intro, Punch }
+        enum PacketKind : byte { Connect, Accept, Data, Ack, Ping, Pong, Bye, Discover, Found, Unconnected, Intro, Punch }
 
         static readonly byte[] None = new byte[0];
         readonly NetPeerConfiguration cfg;
@@ -196,7 +196,7 @@ namespace Lidgren.Network
             lock (conns)
             {
                 foreach (var c in conns)
-                    Send(c.Ep, K.Bye, Text(bye));
+                    Send(c.Ep, PacketKind.Bye, Text(bye));
                 conns.Clear();
             }
             thread.Join();
@@ -244,17 +244,17 @@ namespace Lidgren.Network
             lock (conns)
                 foreach (var c in recipients.Where(c => c.Connected && conns.Contains(c)))
                 {
-                    var packet = Packet(K.Data, BitConverter.GetBytes(c.SendSeq).Concat(msg.Data));
+                    var packet = Packet(PacketKind.Data, BitConverter.GetBytes(c.SendSeq).Concat(msg.Data));
                     c.Unacked[c.SendSeq++] = packet;
                     sock.SendTo(packet, c.Ep);
                 }
         }
 
-        public void SendUnconnectedMessage(NetOutgoingMessage msg, IPEndPoint recipient) => Send(recipient, K.Unconnected, msg.Data);
+        public void SendUnconnectedMessage(NetOutgoingMessage msg, IPEndPoint recipient) => Send(recipient, PacketKind.Unconnected, msg.Data);
 
-        public void DiscoverLocalPeers(int port) => Send(new IPEndPoint(IPAddress.Loopback, port), K.Discover, None);
+        public void DiscoverLocalPeers(int port) => Send(new IPEndPoint(IPAddress.Loopback, port), PacketKind.Discover, None);
 
-        public void SendDiscoveryResponse(NetOutgoingMessage msg, IPEndPoint recipient) => Send(recipient, K.Found, msg.Data);
+        public void SendDiscoveryResponse(NetOutgoingMessage msg, IPEndPoint recipient) => Send(recipient, PacketKind.Found, msg.Data);
 
         // For the master server: the waiter gets RequestForNatIntroduction and punches to the connector,
         // who gets NatIntroductionSuccess from the waiter's endpoint.
@@ -262,10 +262,10 @@ namespace Lidgren.Network
         {
             var m = new NetOutgoingMessage();
             m.Write(connector);
-            Send(waiter, K.Intro, m.Data);
+            Send(waiter, PacketKind.Intro, m.Data);
         }
 
-        static byte[] Packet(K kind, IEnumerable<byte> body) => new[] { (byte)kind }.Concat(body).ToArray();
+        static byte[] Packet(PacketKind kind, IEnumerable<byte> body) => new[] { (byte)kind }.Concat(body).ToArray();
 
         static byte[] Text(string s)
         {
@@ -274,7 +274,7 @@ namespace Lidgren.Network
             return m.Data;
         }
 
-        void Send(IPEndPoint to, K kind, byte[] body) => sock.SendTo(Packet(kind, body), to);
+        void Send(IPEndPoint to, PacketKind kind, byte[] body) => sock.SendTo(Packet(kind, body), to);
 
         void Enqueue(NetIncomingMessageType type, IPEndPoint from, byte[] data)
         {
@@ -303,7 +303,7 @@ namespace Lidgren.Network
                         int n = sock.ReceiveFrom(buf, ref from);
                         if (n > 0)
                             lock (conns)
-                                Handle((K)buf[0], buf.Skip(1).Take(n - 1).ToArray(), (IPEndPoint)from);
+                                Handle((PacketKind)buf[0], buf.Skip(1).Take(n - 1).ToArray(), (IPEndPoint)from);
                     }
                     lock (conns)
                         Tick();
@@ -315,68 +315,68 @@ namespace Lidgren.Network
             }
         }
 
-        void Handle(K kind, byte[] b, IPEndPoint from)
+        void Handle(PacketKind kind, byte[] b, IPEndPoint from)
         {
             var c = conns.Find(x => x.Ep.Equals(from));
             if (c != null)
                 c.LastHeard = Now;
             switch (kind)
             {
-                case K.Connect:
+                case PacketKind.Connect:
                     if (c == null && conns.Count >= cfg.MaximumConnections)
                     {
-                        Send(from, K.Bye, Text("Server full"));
+                        Send(from, PacketKind.Bye, Text("Server full"));
                         break;
                     }
                     if (c == null)
                         conns.Add(c = new NetConnection(from, Now));
-                    Send(from, K.Accept, None);
+                    Send(from, PacketKind.Accept, None);
                     if (!c.Connected)
                         SetStatus(c, NetConnectionStatus.Connected, "Connected");
                     break;
-                case K.Accept:
+                case PacketKind.Accept:
                     if (c != null && !c.Connected)
                         SetStatus(c, NetConnectionStatus.Connected, "Connected");
                     break;
-                case K.Data:
+                case PacketKind.Data:
                     if (c == null || !c.Connected)
                         break;
                     int seq = BitConverter.ToInt32(b, 0);
-                    Send(from, K.Ack, b.Take(4).ToArray());
+                    Send(from, PacketKind.Ack, b.Take(4).ToArray());
                     if (seq >= c.RecvNext)
                         c.Early[seq] = b.Skip(4).ToArray();
                     for (byte[] p; c.Early.TryGetValue(c.RecvNext, out p); c.Early.Remove(c.RecvNext++))
                         Enqueue(NetIncomingMessageType.Data, from, p);
                     break;
-                case K.Ack:
+                case PacketKind.Ack:
                     c?.Unacked.Remove(BitConverter.ToInt32(b, 0));
                     break;
-                case K.Ping:
+                case PacketKind.Ping:
                     if (c != null)
-                        Send(from, K.Pong, b);
+                        Send(from, PacketKind.Pong, b);
                     break;
-                case K.Pong:
+                case PacketKind.Pong:
                     if (c != null)
                         Enqueue(NetIncomingMessageType.ConnectionLatencyUpdated, from, BitConverter.GetBytes((float)(Now - BitConverter.ToDouble(b, 0))));
                     break;
-                case K.Bye:
+                case PacketKind.Bye:
                     if (c != null)
                         SetStatus(c, NetConnectionStatus.Disconnected, new NetIncomingMessage(0, from, b).ReadString());
                     break;
-                case K.Discover:
+                case PacketKind.Discover:
                     Enqueue(NetIncomingMessageType.DiscoveryRequest, from, None);
                     break;
-                case K.Found:
+                case PacketKind.Found:
                     Enqueue(NetIncomingMessageType.DiscoveryResponse, from, b);
                     break;
-                case K.Unconnected:
+                case PacketKind.Unconnected:
                     Enqueue(NetIncomingMessageType.UnconnectedData, from, b);
                     break;
-                case K.Intro:
+                case PacketKind.Intro:
                     Enqueue(NetIncomingMessageType.RequestForNatIntroduction, from, None);
-                    Send(new NetIncomingMessage(0, from, b).ReadIPEndPoint(), K.Punch, None);
+                    Send(new NetIncomingMessage(0, from, b).ReadIPEndPoint(), PacketKind.Punch, None);
                     break;
-                case K.Punch:
+                case PacketKind.Punch:
                     Enqueue(NetIncomingMessageType.NatIntroductionSuccess, from, None);
                     break;
             }
@@ -391,11 +391,11 @@ namespace Lidgren.Network
                 if (now - c.LastHeard > Math.Max(5f, cfg.PingInterval * 2.5f))
                     SetStatus(c, NetConnectionStatus.Disconnected, "Connection timed out");
                 else if (!c.Connected && now - c.LastResend > 0.5)
-                    Send(c.Ep, K.Connect, None);
+                    Send(c.Ep, PacketKind.Connect, None);
                 else if (c.Connected && now - c.LastPing > cfg.PingInterval)
                 {
                     c.LastPing = now;
-                    Send(c.Ep, K.Ping, BitConverter.GetBytes(now));
+                    Send(c.Ep, PacketKind.Ping, BitConverter.GetBytes(now));
                 }
                 else if (c.Unacked.Count > 0 && now - c.LastResend > 0.2)
                     foreach (var p in c.Unacked.Values)
